@@ -387,6 +387,7 @@ public class ShapeSlide : MonoBehaviour {
 
 	void DisplayPostGameButtons () {
 		SSSC_GUI.me.againButton.SetActive(true);
+		SSSC_GUI.me.resetHighScoreButton.SetActive(true);
 	}
 
 
