@@ -212,25 +212,25 @@ public class ShapeSlide : MonoBehaviour {
 		var shape = new List<IntVector2>();
 		SpreadShape_R(coor.x, coor.y, grid[coor.x, coor.y].GetComponent<Spot>().colorIdx, shape);
 
-		bool colorMismatch = false;
-		List<Spot> mismatchedColor = new List<Spot>();
+		bool overlapsFilledCell = false;
+		List<Spot> overlappingSpots = new List<Spot>();
 		// The whole claim is rejected if any cell of the group is already filled on the second
 		// board. Only the overlapping spots flash.
-		foreach( IntVector2 spot in shape ) {
-			if( secondBoardGrid[spot.x, spot.y] ) {
-				mismatchedColor.Add(grid[spot.x, spot.y].GetComponent<Spot>());
-				colorMismatch = true;
+		foreach( IntVector2 cell in shape ) {
+			if( secondBoardGrid[cell.x, cell.y] ) {
+				overlappingSpots.Add(grid[cell.x, cell.y].GetComponent<Spot>());
+				overlapsFilledCell = true;
 			}
 		}
-		if( colorMismatch ) {
+		if( overlapsFilledCell ) {
 			AudioController.me.shapeDenied.Play();
-			foreach( Spot s in mismatchedColor ) {
+			foreach( Spot s in overlappingSpots ) {
 				s.Flash(false);
 			}
 			return;
 		}
 
-		var s2s = new List<Spot>();
+		var claimedSpotCopies = new List<Spot>();
 
 		for( int i = 0; i < shape.Count; i++ ) {
 			int x = shape[i].x;
@@ -240,7 +240,7 @@ public class ShapeSlide : MonoBehaviour {
 			// The copy feeds the blocker shape. The original moves to the second board and loses
 			// its collider so it can no longer be clicked. A new random spot refills its grid
 			// cell.
-			s2s.Add(GameObject.Instantiate(spotToMove.GetComponent<Spot>()) as Spot);
+			claimedSpotCopies.Add(GameObject.Instantiate(spotToMove.GetComponent<Spot>()) as Spot);
 			spotToMove.position = GetPositionFromSecondBoardCoordinates(x, y);
 			spotToMove.parent = secondBoardShapesContainer;
 			Destroy(spotToMove.collider);
@@ -248,7 +248,7 @@ public class ShapeSlide : MonoBehaviour {
 			grid[x,y] = me.CreateSpot();
 		}
 
-		Spot.CreateBlockerShapeAndCountScore(s2s);
+		Spot.CreateBlockerShapeAndCountScore(claimedSpotCopies);
 
 		// The score is added before the full-board check so that GameOver records the final total.
 		score += GetScoreForShape(shape.Count);
@@ -287,16 +287,16 @@ public class ShapeSlide : MonoBehaviour {
 
 
 	static void WinIfSecondBoardFull () {
-		bool flag = false;
+		bool emptyCellFound = false;
 		for( int x = 0; x < me.dimensionSize; x++ ) {
 			for( int y = 0; y < me.dimensionSize; y++ ) {
 				if( !secondBoardGrid[x,y] ) {
-					flag = true;
+					emptyCellFound = true;
 				}
 			}
 		}
 
-		if( !flag ) {
+		if( !emptyCellFound ) {
 			// The bonus is the seconds left under par, clamped to 0..gameParTime. With par 60 and
 			// a 45.7 s game, the cast truncates 14.3 to 14.
 			timeBonus = Mathf.Clamp((int)(me.gameParTime - (Time.time - gameStartTime)), 0, me.gameParTime);
