@@ -416,7 +416,7 @@ public class ShapeSlide : MonoBehaviour {
 				// element that wraps is teleported dimensionSize units to the other side so it
 				// stays under the moving group. The drag origin then moves to the current position
 				// so the next shift needs another full unit.
-				if( Mathf.Abs((wholeBoardSlideGroup.position - startWholeBoardDragPos).x) > 1 ) {	// sliding along X
+				if( Mathf.Abs((wholeBoardSlideGroup.position - startWholeBoardDragPos).x) > spotSize ) {	// sliding along X
 					for( int y = 0; y < dimensionSize; y++ ) {
 						if( (wholeBoardSlideGroup.position - startWholeBoardDragPos).x > 0 ) {	// dragging to right
 							Transform temp = grid[dimensionSize-1,y];
@@ -438,7 +438,7 @@ public class ShapeSlide : MonoBehaviour {
 					startWholeBoardDragPos = new Vector3(wholeBoardSlideGroup.position.x, startWholeBoardDragPos.y, 0);
 				}
 
-				if( Mathf.Abs((wholeBoardSlideGroup.position - startWholeBoardDragPos).y) > 1 ) {	// sliding along Y
+				if( Mathf.Abs((wholeBoardSlideGroup.position - startWholeBoardDragPos).y) > spotSize ) {	// sliding along Y
 					for( int x = 0; x < dimensionSize; x++ ) {
 						if( (wholeBoardSlideGroup.position - startWholeBoardDragPos).y > 0 ) {	// dragging up
 							Transform temp = grid[x,dimensionSize-1];
