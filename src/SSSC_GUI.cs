@@ -45,7 +45,7 @@ public class SSSC_GUI : MonoBehaviour {
 
 		// Snapshot the spot list so delayed callbacks still see this shape's spots after a later
 		// claim replaces Spot.lastBlockerShapeSpotList.
-		var holdLastBlockerShapeSpotList = new System.Collections.Generic.List<Spot>(Spot.lastBlockerShapeSpotList);	// copy it, since we might get a new blocker shape while counting upthe current blocker shape
+		var holdLastBlockerShapeSpotList = new System.Collections.Generic.List<Spot>(Spot.lastBlockerShapeSpotList);
 
 		for( int c = 0; c < Spot.lastBlockerShapeSpotList.Count; c++ ) {
 			int holdIdx = c;
